@@ -4,7 +4,7 @@
  * area reappears only when the AnimationPlayer reports that its animation has finished. The stored
  * "true"/"false" flags are applied last, so items already taken stay hidden.
  */
-using AudioEngine;
+using static AudioEngine;
 using Godot;
 
 public partial class RoomEastDesk : RoomBase

@@ -7,7 +7,7 @@
  * digit sprites are synced to the stored code.
  */
 using System.Text;
-using AudioEngine;
+using static AudioEngine;
 using Godot;
 
 public partial class RoomEastSafe : RoomBase

@@ -2,7 +2,7 @@
  * Runs the floor close-up. Using the water jug on the drain consumes it, stores the filled flag,
  * plays the water-raising animation and reveals the key. Taking the key stores its own flag.
  */
-using AudioEngine;
+using static AudioEngine;
 using Godot;
 
 public partial class RoomFloor : RoomBase

@@ -7,8 +7,7 @@
  * returns at once while they run on over later frames.
  */
 using Godot;
-using AudioEngine;
-using static Logic;
+using static AudioEngine;
 
 public partial class RoomNorth : RoomBase
 {

@@ -2,8 +2,7 @@
  * Only leads back: MoveBack returns to RoomNorth with no sound.
  */
 using Godot;
-using static Logic;
-using AudioEngine;
+using static AudioEngine;
 
 public partial class RoomOutside : RoomBase
 {

@@ -6,8 +6,7 @@
  * from the east room's safe code.
  */
 using Godot;
-using static Logic;
-using AudioEngine;
+using static AudioEngine;
 
 public partial class RoomSouth : RoomBase
 {

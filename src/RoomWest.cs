@@ -5,8 +5,7 @@
  * melted, so the water jug can be taken.
  */
 using Godot;
-using static Logic;
-using AudioEngine;
+using static AudioEngine;
 
 public partial class RoomWest : RoomBase
 {
