@@ -295,6 +295,7 @@ public class GameTests
 		session.Run("click Menu/NewGame");
 		Assert.DoesNotContain("MenuBackground", session.Run("wait 14").Sounds);
 		Assert.Contains("Background1", session.Run("wait 1").Sounds);
+		session.Run("wait 2");
 		use(session, Item.Id.Crystal, "Areas/ControlPanel");
 		Assert.DoesNotContain("Background1", session.Run("wait 40").Sounds);
 	}
