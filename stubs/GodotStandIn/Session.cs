@@ -35,31 +35,28 @@ namespace GodotStandIn
 		{
 			string[] words = command.Trim().Split(' ', 2);
 			string argument = words.Length > 1 ? words[1].Trim() : "";
-			string note = null;
-			Screen screen = Do(() =>
+			Node node = words[0] == "item"
+				? Main.Find("Inventory/Items")?.GetChildren().Find(item => item.Find("Label") is Label label && label.Text == argument)?.Find("Hitbox")
+				: currentRoom()?.Find(argument) ?? Main.Find(argument);
+			double seconds = 0;
+			string note = words[0] switch
 			{
-				switch (words[0])
-				{
-					case "click":
-						note = click(find(argument), argument);
-						break;
-					case "hover":
-						note = hover(find(argument), argument);
-						break;
-					case "item":
-						Node item = Main.Find("Inventory/Items")?.GetChildren().Find(node => node.Find("Label") is Label label && label.Text == argument);
-						note = click(item?.Find("Hitbox"), argument);
-						break;
-					case "wait":
-						for (int i = (int)Math.Round(double.Parse(argument, CultureInfo.InvariantCulture) * 60); i > 1 && !Ended; i--) _tree.Frame();
-						break;
-					default:
-						note = "commands: click PATH, hover PATH, item NAME, wait SECONDS";
-						break;
-				}
+				"click" or "hover" or "item" => missing(node, argument),
+				"wait" when double.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) => null,
+				_ => "commands: click PATH, hover PATH, item NAME, wait SECONDS",
+			};
+			if (note != null)
+			{
+				Screen screen = show();
+				screen.Note = note;
+				return screen;
+			}
+			return Do(() =>
+			{
+				if (words[0] == "hover") hover(node);
+				else if (words[0] != "wait") click(node);
+				for (int i = (int)Math.Round(seconds * 60); i > 1 && !Ended; i--) _tree.Frame();
 			});
-			screen.Note = note;
-			return screen;
 		}
 
 		/// <summary>
@@ -83,33 +80,25 @@ namespace GodotStandIn
 
 		private Node currentRoom() => Main.Find("CurrentRoom").GetChildren().LastOrDefault(room => !room.QueuedForDeletion);
 
-		private Node find(string path) => currentRoom()?.Find(path) ?? Main.Find(path);
-
 		private static string missing(Node node, string name)
 		{
 			if (node == null) return name + " isn't there";
 			return node is CanvasItem item && !item.IsVisibleInTree() ? name + " is hidden" : null;
 		}
 
-		private string click(Node node, string name)
+		private void click(Node node)
 		{
-			string note = missing(node, name);
-			if (note != null) return note;
 			InputEventMouseButton press = new() { Pressed = true };
 			if (node is Area2D area) area._InputEvent(_tree.Root, press, 0);
 			else node.EmitSignal("GuiInput", press);
-			return null;
 		}
 
-		private string hover(Node node, string name)
+		private void hover(Node node)
 		{
-			string note = missing(node, name);
-			if (note != null) return note;
 			_hovered?.EmitSignal("MouseExited");
 			_hovered = node;
 			if (node is Node2D node2D) _tree.Root.MousePosition = node2D.GlobalPosition;
 			node.EmitSignal("MouseEntered");
-			return null;
 		}
 
 		private Screen show()
