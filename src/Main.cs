@@ -86,11 +86,12 @@ public partial class Main : Node2D
 
 	private async void manageGameBackgroundSound()
 	{
+		GameState state = _state;
 		_audioEngine.StopSound(AudioEngine.Sound.MenuBackground);
 		await ToSignal(GetTree().CreateTimer(15), Godot.Timer.SignalName.Timeout);
-		// The flag is read only between plays, so after the final scene starts, one more 30-second
-		// wait can finish before the loop exits.
-		while (!_onFinalScene) {
+		// The flags are read only between plays, so after the final scene starts, one more 30-second
+		// wait can finish before the loop exits; a loop whose game has ended exits then too.
+		while (!_onFinalScene && _gameStarted && state == _state) {
 			await _audioEngine.PlaySound(AudioEngine.Sound.Background1);
 			await ToSignal(GetTree().CreateTimer(30), Godot.Timer.SignalName.Timeout);
 		}

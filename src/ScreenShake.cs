@@ -66,6 +66,10 @@ public partial class ScreenShake : Node2D
             var shakeOffsetY = (float)_rand.NextDouble() * _currentStrength * 2 - _currentStrength;
             _root.Position = new Vector2(shakeOffsetX, shakeOffsetY);
         }
+        else
+        {
+            _root.Position = new Vector2(0, 0);
+        }
     }
 
     private Random _rand = new Random();
