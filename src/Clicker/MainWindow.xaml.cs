@@ -29,18 +29,18 @@ namespace Clicker
         /// Prices are doubles compared with point directly and rounded to whole points when
         /// subtracted.
         /// </summary>
-        private double sol_b1 = 512;
-        private double sol_b2 = 1024;
-        private double sol_b3 = 2048;
-        private double sol_b4 = 4096;
+        private double priceB1 = 512;
+        private double priceB2 = 1024;
+        private double priceB3 = 2048;
+        private double priceB4 = 4096;
         public MainWindow()
         {
             InitializeComponent();
             // Buttons show only their price, set once here since prices never change.
-            b1.Content = sol_b1.ToString();
-            b2.Content = sol_b2.ToString();
-            b3.Content = sol_b3.ToString();
-            b4.Content = sol_b4.ToString();
+            b1.Content = priceB1.ToString();
+            b2.Content = priceB2.ToString();
+            b3.Content = priceB3.ToString();
+            b4.Content = priceB4.ToString();
             Update(ref point, ref click);
 
         }
@@ -53,13 +53,13 @@ namespace Clicker
 
         public void Image_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            MouseDownd_Update(ref point, ref click);
+            MouseDown_Update(ref point, ref click);
         }
         /// <summary>
         /// Because the handler passes the fields by reference, the addition changes the window's
         /// own total.
         /// </summary>
-        public long MouseDownd_Update(ref long point, ref int click)
+        public long MouseDown_Update(ref long point, ref int click)
         {
             //logic
             point += click;
@@ -75,11 +75,11 @@ namespace Clicker
         {
             // A purchase needs the full price; e.g. 600 points leaves 88 and raises the gain from
             // 1 to 4. Otherwise nothing changes and 0 is returned.
-            if (point >= sol_b1)
+            if (point >= priceB1)
             {
                 //logic
 
-                point -= Convert.ToInt64(Math.Round(sol_b1));
+                point -= Convert.ToInt64(Math.Round(priceB1));
                 click += 3;
          
                 Update(ref point, ref click);
@@ -95,11 +95,11 @@ namespace Clicker
         }
         public long B2_Upgrade9(ref long point, ref int click)
         {
-            if (point >= sol_b2)
+            if (point >= priceB2)
             {
                 //logic
 
-                point -= Convert.ToInt64(Math.Round(sol_b2));
+                point -= Convert.ToInt64(Math.Round(priceB2));
                 click += 9;
                
                 Update(ref point, ref click);
@@ -114,11 +114,11 @@ namespace Clicker
         }
         public long B3_Upgrade27(ref long point, ref int click)
         {
-            if (point >= sol_b3)
+            if (point >= priceB3)
             {
                 //logic
 
-                point -= Convert.ToInt64(Math.Round(sol_b3));
+                point -= Convert.ToInt64(Math.Round(priceB3));
                 click += 27;
                 
                 Update(ref point, ref click);
@@ -134,11 +134,11 @@ namespace Clicker
         public long B4_Upgrade100(ref long point, ref int click)
         {
             // Same rule at 4096 points for 100 more per click.
-            if (point >= sol_b4)
+            if (point >= priceB4)
             {
                 //logic
 
-                point -= Convert.ToInt64(Math.Round(sol_b4));
+                point -= Convert.ToInt64(Math.Round(priceB4));
                 click += 100;
                 Update(ref point, ref click);
                 return point + click;
